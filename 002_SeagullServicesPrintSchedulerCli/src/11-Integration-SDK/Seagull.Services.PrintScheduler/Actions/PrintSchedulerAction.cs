@@ -311,6 +311,17 @@ namespace Seagull.Services.PrintScheduler
         }
 
         /// <summary>
+        /// True when the Print Service's task status is final: Success, Failure or Timeout
+        /// </summary>
+        /// <param name="printServiceTaskStatus"></param>
+        /// <returns></returns>
+        protected internal static bool IsTerminalStatus(PrintSchedulerTaskStatus printServiceTaskStatus)
+        {
+            return printServiceTaskStatus == PrintSchedulerTaskStatus.Success || printServiceTaskStatus == PrintSchedulerTaskStatus.Failure
+                || printServiceTaskStatus == PrintSchedulerTaskStatus.Timeout;
+        }
+
+        /// <summary>
         /// Converts a Print Service Task Message into an ActionMessage
         /// </summary>
         /// <param name="message"></param>

@@ -25,6 +25,12 @@ namespace Seagull.Services.PrintScheduler
         /// Private constructor.  Use CreateClient() to construct this client
         /// </summary>
         private PrintSchedulerServiceClient() { }
+
+        private PrintSchedulerServiceClient(string endpointConfigurationName, TokenImpersonationLevel impersonationLevel)
+            : base(endpointConfigurationName, impersonationLevel) { }
+
+        private PrintSchedulerServiceClient(string serverName, int portNumber, string serviceInstanceName, TokenImpersonationLevel impersonationLevel)
+            : base(serverName, portNumber, serviceInstanceName, impersonationLevel) { }
         
         /// <summary>
         /// Static factory method used to create a new instance of the Print Scheduler client

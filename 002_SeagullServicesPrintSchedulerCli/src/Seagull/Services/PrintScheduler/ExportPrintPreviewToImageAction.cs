@@ -3,7 +3,6 @@ using System.ComponentModel;
 using Seagull.Services.PrintScheduler.Contracts;
 using System.Threading;
 using System.ServiceModel;
-using Seagull.Framework.Logging;
 
 namespace Seagull.Services.PrintScheduler
 {
@@ -229,7 +228,7 @@ namespace Seagull.Services.PrintScheduler
                                 while (WaitHandle.WaitAny(waitHandles, _pollingSleepTime) == WaitHandle.WaitTimeout)
                                 {
                                     status = client.GetTaskStatus(response.ID);
-                                    if (status == PrintSchedulerTaskStatus.Completed || status == PrintSchedulerTaskStatus.Failed || status == PrintSchedulerTaskStatus.Cancelled)
+                                    if (IsTerminalStatus(status))
                                     {
                                         waitComplete = true;
                                         break;
@@ -243,7 +242,7 @@ namespace Seagull.Services.PrintScheduler
                             else
                             {
                                 status = client.GetTaskStatus(response.ID);
-                                while (status != PrintSchedulerTaskStatus.Completed && status != PrintSchedulerTaskStatus.Failed && status != PrintSchedulerTaskStatus.Cancelled)
+                                while (!IsTerminalStatus(status))
                                 {
                                     Thread.Sleep(_pollingSleepTime);
                                     status = client.GetTaskStatus(response.ID);

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Linq;
 using Seagull.Services.PrintScheduler.Contracts;
-using Seagull.Framework.Logging;
 using System.ServiceModel;
 using System.Threading;
 
@@ -247,7 +246,7 @@ namespace Seagull.Services.PrintScheduler
                                 while (WaitHandle.WaitAny(waitHandles, _pollingSleepTime) == WaitHandle.WaitTimeout)
                                 {
                                     status = client.GetTaskStatus(response.ID);
-                                    if (status == PrintSchedulerTaskStatus.Completed || status == PrintSchedulerTaskStatus.Failed || status == PrintSchedulerTaskStatus.Cancelled)
+                                    if (IsTerminalStatus(status))
                                     {
                                         waitComplete = true;
                                         break;
@@ -261,7 +260,7 @@ namespace Seagull.Services.PrintScheduler
                             else
                             {
                                 status = client.GetTaskStatus(response.ID);
-                                while (status != PrintSchedulerTaskStatus.Completed && status != PrintSchedulerTaskStatus.Failed && status != PrintSchedulerTaskStatus.Cancelled)
+                                while (!IsTerminalStatus(status))
                                 {
                                     Thread.Sleep(_pollingSleepTime);
                                     status = client.GetTaskStatus(response.ID);

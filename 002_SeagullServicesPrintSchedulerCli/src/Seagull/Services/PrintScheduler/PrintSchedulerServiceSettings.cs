@@ -3,7 +3,6 @@ using System.Linq;
 using Seagull.Services.PrintScheduler.Contracts;
 using System.Xml;
 using System.Xml.Serialization;
-using Seagull.Framework.Logging;
 using System.ServiceModel;
 using System.Security.Principal;
 
