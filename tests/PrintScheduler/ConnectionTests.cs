@@ -1,5 +1,3 @@
-using System.Net;
-using System.Net.Sockets;
 using Seagull.Services.PrintScheduler;
 using Xunit;
 
@@ -9,11 +7,7 @@ namespace ProofsAndAlgorithms.Tests.PrintScheduler
     {
         static GetPrintersAction ActionOnClosedPort()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return new GetPrintersAction { ServerName = "127.0.0.1", PortNumber = port };
+            return new GetPrintersAction { ServerName = "127.0.0.1", PortNumber = Ports.Free() };
         }
 
         static void AssertNotReachable(GetPrintersResult result)

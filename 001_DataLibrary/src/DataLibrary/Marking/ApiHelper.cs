@@ -15,6 +15,16 @@ namespace SelleRio.Common
     {
         public static ILog logger = LoggerFactory.GetLogger(nameof(ApiHelper));
 
+        /// <summary>
+        /// Адрес сервиса markirovka (True API)
+        /// </summary>
+        public static string MarkirovkaAddress = "https://markirovka.crpt.ru/";
+
+        /// <summary>
+        /// Адрес сервиса ИС МП
+        /// </summary>
+        public static string IsmpAddress = "https://ismp.crpt.ru/";
+
         public class CertDoc
         {
             /// <summary>
@@ -268,7 +278,7 @@ namespace SelleRio.Common
             ProductCard productCard = new ProductCard();
             try
             {
-                HttpWebRequest request = (HttpWebRequest)WebRequest.Create("https://markirovka.crpt.ru/api/v3/true-api/cises/info");
+                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(MarkirovkaAddress + "api/v3/true-api/cises/info");
                 request.ContentType = "application/json";
                 request.Method = "POST";
                 request.KeepAlive = false;
@@ -328,11 +338,11 @@ namespace SelleRio.Common
                 string url = "";
                 if (serv == API.ismp)
                 {
-                    url = "https://ismp.crpt.ru/api/v3/auth/cert/key";
+                    url = IsmpAddress + "api/v3/auth/cert/key";
                 }
                 else if (serv == API.markirovka)
                 {
-                    url = "https://markirovka.crpt.ru/api/v3/true-api/auth/key";
+                    url = MarkirovkaAddress + "api/v3/true-api/auth/key";
                 }
 
                 HttpWebResponse responce = Query(url, collection);
@@ -395,11 +405,11 @@ namespace SelleRio.Common
                 string url = "";
                 if (serv == API.ismp)
                 {
-                    url = "https://ismp.crpt.ru/api/v3/auth/cert/" + ConnectionID;
+                    url = IsmpAddress + "api/v3/auth/cert/" + ConnectionID;
                 }
                 else if (serv == API.markirovka)
                 {
-                    url = "https://markirovka.crpt.ru/api/v3/true-api/auth/simpleSignIn";
+                    url = MarkirovkaAddress + "api/v3/true-api/auth/simpleSignIn";
                 }
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
                 request.ContentType = "application/json;charset=UTF-8";
