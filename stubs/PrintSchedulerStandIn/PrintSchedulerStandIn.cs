@@ -60,7 +60,7 @@ namespace PrintSchedulerStandIn
 
         #region Tasks
 
-        private Guid Track(PrintSchedulerTaskResponse response, PrintSchedulerTask task, string error, string information)
+        private void Track(PrintSchedulerTaskResponse response, PrintSchedulerTask task, string error, string information)
         {
             response.ID = Guid.NewGuid();
             task.Response = new List<PrintSchedulerTaskMessage>();
@@ -76,7 +76,6 @@ namespace PrintSchedulerStandIn
             }
             _responses[response.ID] = response;
             _tasks[response.ID] = task;
-            return response.ID;
         }
 
         /// <summary>

@@ -4,6 +4,7 @@ using System.Linq;
 using DataLibrary;
 using SelleRio;
 using SelleRio.Data;
+using SelleRio.UI.Models;
 using Xunit;
 
 namespace ProofsAndAlgorithms.Tests.DataLibrary
@@ -49,12 +50,15 @@ namespace ProofsAndAlgorithms.Tests.DataLibrary
         }
 
         [Fact]
-        public void TypeMarkingListsElevenTypesForOmsAddresses()
+        public void MarkingTypesAndSettings()
         {
             var all = TypeMarking.getAll();
             Assert.Equal(new[] { "lp", "shoes", "pharma", "tobacco", "tires", "photo", "perfum", "milk", "bicycle", "wheelchairs", "water" },
                 all.Select(t => t.Name).ToArray());
             Assert.Equal("Обувь", TypeMarking.Shoes.ToString());
+
+            SettingsConnectionOMS clone = new SettingsConnectionOMS { TypeMarking = TypeMarking.Milk, Host = "http://oms", OMSID = "oms-1", ConnectionID = "c-1" }.Clone();
+            Assert.Equal(new[] { "milk", "http://oms", "oms-1", "c-1" }, new[] { clone.TypeMarking.Name, clone.Host, clone.OMSID, clone.ConnectionID });
         }
     }
 }

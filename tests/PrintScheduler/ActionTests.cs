@@ -150,8 +150,10 @@ namespace ProofsAndAlgorithms.Tests.PrintScheduler
         }
 
         [Fact]
-        public void PrintFailsForUnknownPrinterAndMissingDocument()
+        public void UnknownPrinterAndMissingDocumentFail()
         {
+            Assert.Contains("HP LaserJet", new GetPrinterInfoAction("HP LaserJet").RunSynchronous().Exception.Message);
+
             PrintAction unknownPrinter = new PrintAction(_standIn.Document);
             unknownPrinter.Document.PrintSetup.Printer = "HP LaserJet";
             PrintActionResult result = unknownPrinter.RunSynchronous();
