@@ -1,3 +1,5 @@
+using System.ServiceModel;
+using PrintSchedulerStandIn;
 using Seagull.Services.PrintScheduler;
 using Xunit;
 
@@ -42,6 +44,27 @@ namespace ProofsAndAlgorithms.Tests.PrintScheduler
             Assert.Equal(7, PrintSchedulerServiceCacheSettings.FromXML(loaded.Cache.ToXml()).OpenDocumentLimit);
             Assert.Equal(RestartEngineMethod.EveryHour, PrintSchedulerServicePrintEngineSettings.FromXML(loaded.PrintEngine.ToXml()).RestartEngineMethod);
             Assert.Equal(4, PrintSchedulerServiceRecoverySettings.FromXML(loaded.Recovery.ToXml()).ResendFailedJobsRetries);
+        }
+
+        [Fact]
+        public void SettingsSaveAndLoadReachTheNamedInstance()
+        {
+            int port = Ports.Free();
+            ServiceHost host = PrintSchedulerStandInService.Open(port, "Warehouse");
+            try
+            {
+                PrintSchedulerServiceSettings settings = new PrintSchedulerServiceSettings { ServerName = "localhost", PortNumber = port, InstanceName = "Warehouse" };
+                settings.Cache.OpenDocumentLimit = 9;
+                settings.Save();
+
+                PrintSchedulerServiceSettings loaded = new PrintSchedulerServiceSettings { ServerName = "localhost", PortNumber = port, InstanceName = "Warehouse" };
+                loaded.Load();
+                Assert.Equal(9, loaded.Cache.OpenDocumentLimit);
+            }
+            finally
+            {
+                host.Close();
+            }
         }
     }
 }

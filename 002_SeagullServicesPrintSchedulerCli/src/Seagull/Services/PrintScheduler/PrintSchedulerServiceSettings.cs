@@ -189,7 +189,7 @@ namespace Seagull.Services.PrintScheduler
             }
             else
             {
-                return PrintSchedulerServiceClient.CreateClient(_serverName, _portNumber, "", TokenImpersonationLevel.Identification);
+                return PrintSchedulerServiceClient.CreateClient(_serverName, _portNumber, _instanceName, TokenImpersonationLevel.Identification);
             }
         }
     }
