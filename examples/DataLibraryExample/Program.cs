@@ -50,6 +50,10 @@ namespace DataLibraryExample
                 Console.WriteLine("{0} {1} {2:g} {3} {4}: {5} of {6} available", shown.OrderId, shown.GTIN, shown.DateTimeOrdered, shown.Group, shown.Status, shown.Available, shown.TotalQuantity);
             }
 
+            if (orders.Count == 0)
+            {
+                return;
+            }
             string gtin = orders[0].Buffers[0].GTIN;
             DataFormGetCI form = new DataFormGetCI { FileName = "codes-" + DateTime.Now.ToString("yyyyMMdd-HHmmss") + ".txt", Quantity = 2 };
             ApiCI first = ApiHelper.getCIFromOrder(oms, orders[0].OrderId, gtin, form.Quantity, form.LastBlockId);

@@ -135,8 +135,17 @@ namespace ProofsAndAlgorithms.Tests.DataLibrary
         {
             WebException error = Assert.Throws<WebException>(() =>
                 ApiHelper.getCIFromOrder(_settings.Host, _settings.OMSID, "no token", TypeMarking.Shoes, "no-order", Gtin, 1));
-            List<string> shown = new List<string>();
+            Assert.Equal(new[] { "Ошибка: Токен клиента не действителен", "Ошибка: Заказ no-order с GTIN " + Gtin + " не найден" }, Shown(error));
 
+            // no server answers, so the exception holds no response: its own message is shown
+            WebException unreachable = Assert.Throws<WebException>(() =>
+                ApiHelper.getCIFromOrder("http://127.0.0.1:" + Ports.Free(), _settings.OMSID, "no token", TypeMarking.Shoes, "no-order", Gtin, 1));
+            Assert.Equal(new[] { "Ошибка: " + unreachable.Message }, Shown(unreachable));
+        }
+
+        private static List<string> Shown(WebException error)
+        {
+            List<string> shown = new List<string>();
             Thread ui = new Thread(() =>
             {
                 System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
@@ -156,8 +165,7 @@ namespace ProofsAndAlgorithms.Tests.DataLibrary
             ui.SetApartmentState(ApartmentState.STA);
             ui.Start();
             ui.Join();
-
-            Assert.Equal(new[] { "Ошибка: Токен клиента не действителен", "Ошибка: Заказ no-order с GTIN " + Gtin + " не найден" }, shown);
+            return shown;
         }
     }
 }

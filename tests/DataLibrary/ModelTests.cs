@@ -57,8 +57,10 @@ namespace ProofsAndAlgorithms.Tests.DataLibrary
                 all.Select(t => t.Name).ToArray());
             Assert.Equal("Обувь", TypeMarking.Shoes.ToString());
 
-            SettingsConnectionOMS clone = new SettingsConnectionOMS { TypeMarking = TypeMarking.Milk, Host = "http://oms", OMSID = "oms-1", ConnectionID = "c-1" }.Clone();
-            Assert.Equal(new[] { "milk", "http://oms", "oms-1", "c-1" }, new[] { clone.TypeMarking.Name, clone.Host, clone.OMSID, clone.ConnectionID });
+            SettingsConnectionOMS clone = new SettingsConnectionOMS { TypeMarking = TypeMarking.Milk, Host = "http://oms", OMSID = "oms-1", ConnectionID = "c-1",
+                ISMP = { Token = "t-ismp" }, Markirovka = { Token = "t-mark" }, Certificate = "cert", CertificateThumbprint = "ab12", CertCurrentUser = false }.Clone();
+            Assert.Equal(new[] { "milk", "http://oms", "oms-1", "c-1", "t-ismp", "t-mark", "cert", "ab12", "False" },
+                new[] { clone.TypeMarking.Name, clone.Host, clone.OMSID, clone.ConnectionID, clone.ISMP.Token, clone.Markirovka.Token, clone.Certificate, clone.CertificateThumbprint, clone.CertCurrentUser.ToString() });
         }
     }
 }

@@ -27,8 +27,8 @@ namespace DataLibrary
 
         public static void HandleWebException(WebException ex)
         {
-            var err = JsonConvert.DeserializeObject<SimpleError>(ApiHelper.getBody(ex.Response as HttpWebResponse));
-            foreach (var item in err.GlobalErrors)
+            var err = ex.Response == null ? null : JsonConvert.DeserializeObject<SimpleError>(ApiHelper.getBody(ex.Response as HttpWebResponse));
+            foreach (var item in err?.GlobalErrors ?? new List<string> { ex.Message })
             {
                 MessageBox.Show(item, "Ошибка", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }

@@ -364,6 +364,10 @@ namespace SelleRio.Common
                     logger.Error("GetCertData.Request: " + model.Error);
                 }
                 responce.Close();
+                if (model.Error != null)
+                {
+                    return model;
+                }
 
                 model.Error = csptestDataSigning(csptestPath, model.Data, certificate, curUser);
                 if (model.Error != null)
@@ -450,7 +454,7 @@ namespace SelleRio.Common
                         }
                     }
                 }
-                catch (WebException ex)
+                catch (WebException ex) when (ex.Response != null)
                 {
                     using (var stream = ex.Response)
                     {
@@ -555,8 +559,10 @@ namespace SelleRio.Common
                     FileName = bat,
                     WindowStyle = ProcessWindowStyle.Hidden
                 };
-                Process proc = Process.Start(psi);
-                proc.WaitForExit(3000);
+                using (Process proc = Process.Start(psi))
+                {
+                    proc.WaitForExit();
+                }
             }
             catch (Exception ex)
             {
@@ -600,9 +606,10 @@ namespace SelleRio.Common
                 WebHeaderCollection collection = new WebHeaderCollection();
                 collection.Add("clientToken", clientToken);
                 HttpWebResponse response = Query(checkHost(host) + $"api/v2/{typeMarking.Name}/ping?omsId=" + omsId, collection);
-                string data = new StreamReader(response.GetResponseStream()).ReadToEnd();
+                HttpStatusCode statusCode = response.StatusCode;
+                string data = getBody(response);
                 SimpleAnswer model = JsonConvert.DeserializeObject<SimpleAnswer>(data);
-                if (response.StatusCode != HttpStatusCode.OK)
+                if (statusCode != HttpStatusCode.OK)
                 {
                     logger.Error("Ping Error:\n" + data);
                     return "Ping Error";

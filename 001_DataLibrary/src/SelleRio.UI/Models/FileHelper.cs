@@ -8,7 +8,10 @@ namespace DataLibrary
         public static void writeInfoToFile(string fileName, string info, FileMode fileMode)
         {
             int index = fileName.LastIndexOf("\\");
-            Directory.CreateDirectory(fileName.Substring(0, index));
+            if (index > 0)
+            {
+                Directory.CreateDirectory(fileName.Substring(0, index));
+            }
             StreamWriter sw = new StreamWriter(new FileStream(fileName, fileMode));
             sw.Write(info);
             sw.Close();
