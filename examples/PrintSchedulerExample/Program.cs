@@ -15,7 +15,7 @@ namespace PrintSchedulerExample
 
             GetPrintersResult printers = new GetPrintersAction().RunSynchronous();
             Write("Printers", printers);
-            if (printers.Status != ActionStatus.Success)
+            if (printers.Status != ActionStatus.Success || printers.Printers.Count == 0)
             {
                 return;
             }

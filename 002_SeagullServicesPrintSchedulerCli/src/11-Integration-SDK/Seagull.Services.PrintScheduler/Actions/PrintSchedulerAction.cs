@@ -189,6 +189,7 @@ namespace Seagull.Services.PrintScheduler
             if (_tplTask == null || _tplTask.Status == TaskStatus.Canceled ||
                 _tplTask.Status == TaskStatus.Faulted || _tplTask.Status == TaskStatus.RanToCompletion)
             {
+                _cancellationTokenSource?.Dispose();
                 _cancellationTokenSource = null;
 
                 CancellationToken cancToken = token;

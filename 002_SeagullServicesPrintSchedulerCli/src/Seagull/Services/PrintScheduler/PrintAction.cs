@@ -270,6 +270,7 @@ namespace Seagull.Services.PrintScheduler
 
                             //Retrieve Print Response
                             _response = client.GetPrintTask(response.ID);
+                            _timeOut = _response.PrintTask.Timeout;
                             PrintActionResult result = new PrintActionResult();
                             //if task exists
                             result.Status = GetActionStatusFromPrintServiceTaskStatus(_response.PrintTask.PrintStatus);
