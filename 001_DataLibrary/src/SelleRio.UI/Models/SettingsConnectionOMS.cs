@@ -18,7 +18,7 @@ namespace SelleRio.UI.Models
 
         public SettingsConnectionOMS Clone()
         {
-            SettingsConnectionOMS res = new SettingsConnectionOMS() { TypeMarking = this.TypeMarking, Host = this.Host, OMSID = this.OMSID, ConnectionID = this.ConnectionID, ConnectionBeginTimes = this.ConnectionBeginTimes, ISMP = this.ISMP?.Clone(), Markirovka = this.Markirovka?.Clone(), Certificate = this.Certificate, CertificateThumbprint = this.CertificateThumbprint, CertCurrentUser = this.CertCurrentUser, Error = this.Error };
+            SettingsConnectionOMS res = new SettingsConnectionOMS() { TypeMarking = this.TypeMarking, Host = this.Host, OMSID = this.OMSID, ConnectionID = this.ConnectionID, ConnectionBeginTimes = this.ConnectionBeginTimes, ISMP = this.ISMP.Clone(), Markirovka = this.Markirovka.Clone(), Certificate = this.Certificate, CertificateThumbprint = this.CertificateThumbprint, CertCurrentUser = this.CertCurrentUser, Error = this.Error };
             return res;
         }
     }
