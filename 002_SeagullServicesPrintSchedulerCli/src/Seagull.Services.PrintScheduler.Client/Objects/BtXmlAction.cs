@@ -151,7 +151,7 @@ namespace Seagull.Services.PrintScheduler
                         {
                             if (token != CancellationToken.None)
                             {
-                                bool cancellationSignaled = false;
+                                bool waitComplete = false;
                                 WaitHandle[] handles = new WaitHandle[] { token.WaitHandle };
 
                                 while (WaitHandle.WaitAny(handles, _pollingSleepTime) == WaitHandle.WaitTimeout)
@@ -159,13 +159,13 @@ namespace Seagull.Services.PrintScheduler
                                     status = printSchedulerClient.GetTaskStatus(submitBTResponse.ID);
                                     if (IsTerminalStatus(status))
                                     {
-                                        cancellationSignaled = true;
+                                        waitComplete = true;
                                         break;
                                     }
                                 }
 
                                 // throw it to allow the print task to be cancelled.
-                                if (!cancellationSignaled)
+                                if (!waitComplete)
                                 {
                                     token.ThrowIfCancellationRequested();
                                 }

@@ -188,7 +188,7 @@ namespace Seagull.Services.PrintScheduler
                         {
                             if (token != CancellationToken.None)
                             {
-                                bool cancellationSignaled = false;
+                                bool waitComplete = false;
                                 WaitHandle[] handles = new WaitHandle[] { token.WaitHandle };
 
                                 while (WaitHandle.WaitAny(handles, _pollingSleepTime) == WaitHandle.WaitTimeout)
@@ -196,13 +196,13 @@ namespace Seagull.Services.PrintScheduler
                                     status = printSchedulerClient.GetTaskStatus(submitResponse.ID);
                                     if (IsTerminalStatus(status))
                                     {
-                                        cancellationSignaled = true;
+                                        waitComplete = true;
                                         break;
                                     }
                                 }
 
                                 // throw it to allow the print task to be cancelled.
-                                if (!cancellationSignaled)
+                                if (!waitComplete)
                                 {
                                     token.ThrowIfCancellationRequested();
                                 }
