@@ -205,7 +205,7 @@ namespace Seagull.Services.PrintScheduler
             {
                 //Setup Request
                 PrintSchedulerPrintTask printTask = new PrintSchedulerPrintTask();
-                printTask.Name = Name; ;
+                printTask.Name = Name;
                 printTask.Document = DocumentName;
                 printTask.DocumentPassword = DocumentPassword;
                 printTask.CloseDocumentAfterPrint = CloseDocumentAfterPrint;

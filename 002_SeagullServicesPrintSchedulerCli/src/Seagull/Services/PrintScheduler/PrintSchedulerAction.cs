@@ -385,8 +385,7 @@ namespace Seagull.Services.PrintScheduler
 
             if (_useConfigurationEndpoint)
             {
-                System.Security.Principal.TokenImpersonationLevel configuredImpersonation = impersonation;
-                return PrintSchedulerServiceClient.CreateClient("", 0, "", impersonationLevel: configuredImpersonation);
+                return PrintSchedulerServiceClient.CreateClient("", 0, "", impersonationLevel: impersonation);
             }
             return PrintSchedulerServiceClient.CreateClient(ServerName, PortNumber, InstanceName, impersonation);
         }

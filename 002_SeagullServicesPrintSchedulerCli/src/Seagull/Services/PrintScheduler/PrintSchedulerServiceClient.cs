@@ -53,11 +53,10 @@ namespace Seagull.Services.PrintScheduler
                 return new PrintSchedulerServiceClient(_serverName, _portNumber, ServiceInstanceName, impersonationLevel);
             }
 
-            string server = serverName;
             int port = portNumber > 0 ? portNumber : _portNumber;
             string serviceName = string.IsNullOrWhiteSpace(serviceInstanceName) ? ServiceInstanceName : serviceInstanceName;
 
-            return new PrintSchedulerServiceClient(server, port, serviceName, impersonationLevel);
+            return new PrintSchedulerServiceClient(serverName, port, serviceName, impersonationLevel);
         }
 
         #endregion

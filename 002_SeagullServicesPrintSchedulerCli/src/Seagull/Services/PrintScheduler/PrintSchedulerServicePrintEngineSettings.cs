@@ -36,8 +36,7 @@ namespace Seagull.Services.PrintScheduler
         /// <returns></returns>
         public string ToXml()
         {
-            var settingsXml = Serializer.ToString(this);
-            return settingsXml;
+            return Serializer.ToString(this);
         }
 
         /// <summary>

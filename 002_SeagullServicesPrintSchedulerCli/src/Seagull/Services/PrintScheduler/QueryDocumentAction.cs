@@ -92,9 +92,7 @@ namespace Seagull.Services.PrintScheduler
                     return new QueryDocumentResult { Status = ActionStatus.Success };
                 }
                 //Create the service request
-                PrintSchedulerGetDocumentTask task;
-
-                task = new PrintSchedulerGetDocumentTask
+                PrintSchedulerGetDocumentTask task = new PrintSchedulerGetDocumentTask
                 {
                     Format = DocumentName,
                     DocumentPassword = DocumentPassword,
@@ -122,7 +120,7 @@ namespace Seagull.Services.PrintScheduler
 
                     if (response.ID != Guid.Empty)
                     {
-                        Seagull.Services.PrintScheduler.Contracts.PrintSchedulerTaskStatus status = PrintSchedulerTaskStatus.Created;
+                        PrintSchedulerTaskStatus status = PrintSchedulerTaskStatus.Created;
 
                         try
                         {
