@@ -9,8 +9,7 @@ namespace DataLibrary
 
         public static SettingsLoggingData Default()
         {
-            var val = new SettingsLoggingData();
-            return val;
+            return new SettingsLoggingData();
         }
     }
 }

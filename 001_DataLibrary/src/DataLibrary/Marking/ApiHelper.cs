@@ -329,9 +329,8 @@ namespace SelleRio.Common
             ismp
         }
 
-        public static ConnectionData GetCertData(API serv, ConnectionData ConnectionData, string csptestPath, string certificate, string ConnectionID, bool curUser)
+        public static ConnectionData GetCertData(API serv, ConnectionData model, string csptestPath, string certificate, string ConnectionID, bool curUser)
         {
-            ConnectionData model = ConnectionData;
             try
             {
                 WebHeaderCollection collection = new WebHeaderCollection();
@@ -348,10 +347,10 @@ namespace SelleRio.Common
                 HttpWebResponse responce = Query(url, collection);
                 string msg = new StreamReader(responce.GetResponseStream()).ReadToEnd();
 
-                KeyAnswer model1 = JsonConvert.DeserializeObject<KeyAnswer>(msg);
-                model.Data = model1.data;
-                model.UUID = model1.uuid;
-                model.Error = model1.error;
+                KeyAnswer keyAnswer = JsonConvert.DeserializeObject<KeyAnswer>(msg);
+                model.Data = keyAnswer.data;
+                model.UUID = keyAnswer.uuid;
+                model.Error = keyAnswer.error;
 
                 if (model.Error != null)
                 {
@@ -360,7 +359,7 @@ namespace SelleRio.Common
 
                 if (responce.StatusCode != HttpStatusCode.OK)
                 {
-                    model.Error = msg.ToString();
+                    model.Error = msg;
                     logger.Error("GetCertData.Request: " + model.Error);
                 }
                 responce.Close();
@@ -401,9 +400,8 @@ namespace SelleRio.Common
             return model;
         }
 
-        public static ConnectionData GetToken(API serv, ConnectionData connectionData, string ConnectionID)
+        public static ConnectionData GetToken(API serv, ConnectionData model, string ConnectionID)
         {
-            ConnectionData model = connectionData;
             try
             {
                 string url = "";
@@ -575,9 +573,8 @@ namespace SelleRio.Common
         /// <summary>
         /// Установить соединение с ИС МП
         /// </summary>
-        public static SettingsConnectionOMS ConnectionWithCryptoPro(SettingsConnectionOMS _oms, string csptestPath)
+        public static SettingsConnectionOMS ConnectionWithCryptoPro(SettingsConnectionOMS oms, string csptestPath)
         {
-            SettingsConnectionOMS oms = _oms;
             if (oms.ConnectionID == null || oms.ConnectionID == "")
             {
                 oms.Error = "Поле ID соединения не заполнено!";

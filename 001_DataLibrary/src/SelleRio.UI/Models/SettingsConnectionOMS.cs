@@ -18,8 +18,7 @@ namespace SelleRio.UI.Models
 
         public SettingsConnectionOMS Clone()
         {
-            SettingsConnectionOMS res = new SettingsConnectionOMS() { TypeMarking = this.TypeMarking, Host = this.Host, OMSID = this.OMSID, ConnectionID = this.ConnectionID, ConnectionBeginTimes = this.ConnectionBeginTimes, ISMP = this.ISMP.Clone(), Markirovka = this.Markirovka.Clone(), Certificate = this.Certificate, CertificateThumbprint = this.CertificateThumbprint, CertCurrentUser = this.CertCurrentUser, Error = this.Error };
-            return res;
+            return new SettingsConnectionOMS() { TypeMarking = this.TypeMarking, Host = this.Host, OMSID = this.OMSID, ConnectionID = this.ConnectionID, ConnectionBeginTimes = this.ConnectionBeginTimes, ISMP = this.ISMP.Clone(), Markirovka = this.Markirovka.Clone(), Certificate = this.Certificate, CertificateThumbprint = this.CertificateThumbprint, CertCurrentUser = this.CertCurrentUser, Error = this.Error };
         }
     }
 
@@ -33,8 +32,7 @@ namespace SelleRio.UI.Models
 
         public ConnectionData Clone()
         {
-            ConnectionData res = new ConnectionData() { Token = this.Token, UUID = this.UUID, Data = this.Data, CryptoData = this.CryptoData, Error = this.Error };
-            return res;
+            return new ConnectionData() { Token = this.Token, UUID = this.UUID, Data = this.Data, CryptoData = this.CryptoData, Error = this.Error };
         }
 
 
